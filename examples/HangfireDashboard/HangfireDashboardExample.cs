@@ -31,15 +31,23 @@ public static class HangfireDashboardExample
 
         using var client = new HttpClient(new HttpClientHandler { UseCookies = false }) { BaseAddress = new Uri(app.Urls.First()) };
         var userId = Guid.NewGuid().ToString();
-        var code = new Totp(Base32Encoding.ToBytes(authorization.TotpSecret)).ComputeTotp();
+        var totp = new Totp(Base32Encoding.ToBytes(authorization.TotpSecret));
         int[] codes =
         [
             await GetStatus(client, "hf-dashboard", null),
             await GetStatus(client, "hf-dashboard", userId),
-            await GetStatus(client, $"hf-dashboard?otp={code}", userId)
+            await GetStatus(client, $"hf-dashboard?otp={await CurrentCode(totp)}", userId)
         ];
         await app.StopAsync();
         return codes;
+    }
+
+    /// <summary>The current code, taken early enough in its 30-second step that the server checks it in the same step.</summary>
+    private static async Task<string> CurrentCode(Totp totp)
+    {
+        if (totp.RemainingSeconds() < 5)
+            await Task.Delay(TimeSpan.FromSeconds(totp.RemainingSeconds() + 1));
+        return totp.ComputeTotp();
     }
 
     private static async Task<int> GetStatus(HttpClient client, string path, string userId)
