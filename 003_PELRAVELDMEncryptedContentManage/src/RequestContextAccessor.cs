@@ -15,7 +15,7 @@ namespace PELRAVEL.DM.EncryptedContentManagement.Context
                 var holder = _requestContext.Value;
                 if(holder != null)
                 {
-                    holder.RequestContext = value;
+                    holder.RequestContext = null;
                 }
                 // A null value only empties the old holder, so the getter then returns null.
                 if(value != null)

@@ -54,7 +54,7 @@ namespace SyriRio.FeatureToggle
 
         public string GetEnabledFeatureFlagsJson(List<string> featureFlagNames, bool isOpenLdap, Guid agencyId, bool defaultValue = false)
         {
-            return JsonConvert.SerializeObject(featureFlagNames);
+            return GetEnabledFeatureFlagsJson(featureFlagNames, agencyId, defaultValue);
         }
 
         /// <summary>

@@ -221,11 +221,10 @@ public static class SecurityLogExtensions
                 // Only the four levels in this switch write anything. Any other LogLevel passed
                 // here logs nothing.
                 case LogLevel.Information:
-                    // The Information and Warning branches drop the exception argument.
-                    logger.Information(message, args);
+                    logger.Information(exception, message, args);
                     break;
                 case LogLevel.Warning:
-                    logger.Warning(message, args);
+                    logger.Warning(exception, message, args);
                     break;
                 case LogLevel.Error:
                     logger.Error(exception, message, args);

@@ -54,6 +54,7 @@ public class FakeUnitOfWork : IUnitOfWork
     public IDeviceRegistrationRepository DeviceRegistrations { get; } = new FakeDeviceRegistrations();
     public int Commits { get; private set; }
     public Task<int> CommitAsync() => Task.FromResult(++Commits);
+    public void Rollback() { }
 }
 
 public class FakeRequestContext : IRequestContext

@@ -104,7 +104,10 @@ public class HandlersTests
 
         try
         {
-            await handler.Handle(new UploadStateCaptureCommand(capture.Id, new MemoryStream(Encoding.UTF8.GetBytes("DATA")), "t", "h1"), CancellationToken.None);
+            var data = new MemoryStream(Encoding.UTF8.GetBytes("DATA"));
+            var transferHash = _crypto.GetMD5Hash(data);
+            data.Position = 0;
+            await handler.Handle(new UploadStateCaptureCommand(capture.Id, data, transferHash, "h1"), CancellationToken.None);
 
             using var zip = ZipFile.OpenRead(capture.GetEncryptedDataFilePath());
             string Entry(string name) => new StreamReader(zip.GetEntry(name)!.Open()).ReadToEnd();

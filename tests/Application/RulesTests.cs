@@ -1,5 +1,13 @@
 using System.IO.Compression;
 using System.Text;
+using FluentValidation;
+using MediatR;
+using Microsoft.Extensions.DependencyInjection;
+using PELRAVEL.DM.EncryptedContentManagement.Context.Extensions;
+using PELRAVEL.DM.EncryptedContentManagement.Context.Interfaces;
+using PELRAVEL.EL.EncryptedContentManagement.Application.Behaviours.Validation;
+using PELRAVEL.EL.EncryptedContentManagement.Application.Exceptions;
+using PELRAVEL.EL.EncryptedContentManagement.Application.Interfaces.Context;
 using PELRAVEL.EL.EncryptedContentManagement.Application.Factories;
 using PELRAVEL.EL.EncryptedContentManagement.Application.Features.Keys.Commands.CreateDvrKey;
 using PELRAVEL.EL.EncryptedContentManagement.Application.Features.RecordingEvents.Commands.CreateRecordingEvent;
@@ -102,5 +110,40 @@ public class RulesTests
 
         if (expected is null) Assert.Contains("DECRYPT_ERROR", System.Text.Json.JsonSerializer.Serialize(dto.Status));
         else Assert.Equal(expected, dto.Status);
+    }
+
+    public record Ping : IRequest<int>;
+
+    private class Refuses : AbstractValidator<Ping>
+    {
+        public Refuses(string message) =>
+            RuleFor(p => p).MustAsync(async (_, cancellationToken) => { await Task.Delay(20, cancellationToken); return false; }).WithMessage(message);
+    }
+
+    [Fact]
+    public async Task ValidationBehaviour_ReportsEachFailureOfEveryValidatorOnce()
+    {
+        var behaviour = new ValidationBehaviour<Ping, int>(new IValidator<Ping>[] { new Refuses("A"), new Refuses("B") });
+
+        var error = await Assert.ThrowsAsync<ApplicationValidationException>(() => behaviour.Handle(new Ping(), _ => Task.FromResult(1), CancellationToken.None));
+
+        Assert.Equal(["A", "B"], error.Failures.SelectMany(f => f.Messages).Order());
+    }
+
+    [Fact]
+    public async Task RequestContextAccessor_NewContextDoesNotReachAFlowThatHeldTheOldOne()
+    {
+        var services = new ServiceCollection().AddRequestContext().BuildServiceProvider();
+        var accessor = services.GetRequiredService<IRequestContextAccessor>();
+        var initializer = services.GetRequiredService<IRequestContextInitializer>();
+        initializer.Initialize(new Dictionary<string, object>());
+        var set = new TaskCompletionSource();
+        var otherFlow = Task.Run(async () => { await set.Task; return accessor.RequestContext; });
+
+        var next = initializer.Initialize(new Dictionary<string, object>());
+        set.SetResult();
+
+        Assert.Null(await otherFlow);
+        Assert.Same(next, accessor.RequestContext);
     }
 }

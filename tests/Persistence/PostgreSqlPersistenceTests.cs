@@ -12,6 +12,7 @@ using PELRAVEL.EL.EncryptedContentManagement.Domain.Models.RecordingEvents;
 using PELRAVEL.EL.EncryptedContentManagement.Domain.Models.StateCaptures;
 using PELRAVEL.EL.EncryptedContentManagement.Persistence.PostgreSql.Data;
 using PELRAVEL.EL.EncryptedContentManagement.Persistence.PostgreSql.Extensions;
+using SqlServerSpecificationEvaluator = PELRAVEL.EL.EncryptedContentManagement.Persistence.Database.Data.SpecificationEvaluator;
 
 namespace PELRAVEL.EL.EncryptedContentManagement.Tests.Persistence;
 
@@ -108,6 +109,35 @@ public class PostgreSqlPersistenceTests(PostgreSqlDatabase database) : IClassFix
 
             Assert.True(await data.StateCaptures.AnyAsync(StateCaptureSpecification.New(agencyId, stateCapture.Id)));
             Assert.Equal("capture.bin", (await data.StateCaptures.GetByIdAsync(stateCapture.Id, asNoTracking: true)).FileName);
+        }
+    }
+
+    [Fact]
+    public async Task Specifications_SortByEachOrderInTheOrderItWasAdded()
+    {
+        var agencyId = Guid.NewGuid();
+        using var scope = database.Services.CreateScope();
+        var data = scope.ServiceProvider.GetRequiredService<IUnitOfWork>();
+        foreach (var (version, day) in new[] { (1, 1), (3, 1), (2, 2) })
+        {
+            var key = Key(agencyId, ElKeyStatus.Active, new DateTime(2026, 1, day));
+            key.KeyMetadata.Version = version;
+            await data.ElKeys.CreateAsync(key);
+        }
+        await data.CommitAsync();
+        ElKeySpecification DateThenVersion() => (ElKeySpecification)new ElKeySpecification(ElKeyStatus.Active).WithAgencyId(agencyId)
+            .WithOrderBy(k => k.KeyMetadata.Date, OrderByType.Asc).WithOrderBy(k => k.KeyMetadata.Version, OrderByType.Desc);
+        ElKeySpecification VersionThenDate() => (ElKeySpecification)new ElKeySpecification(ElKeyStatus.Active).WithAgencyId(agencyId)
+            .WithOrderBy(k => k.KeyMetadata.Version, OrderByType.Desc).WithOrderBy(k => k.KeyMetadata.Date, OrderByType.Asc);
+
+        // The PostgreSQL repository, then the SQL Server (008) evaluator on the same table.
+        var keys = scope.ServiceProvider.GetRequiredService<EcmContext>().Set<ElKey>();
+        Func<ISpecification<ElKey>, Task<IEnumerable<ElKey>>>[] queries =
+            [data.ElKeys.GetAllAsync, async spec => await SqlServerSpecificationEvaluator.ApplySpecification(keys, spec).ToListAsync()];
+        foreach (var query in queries)
+        {
+            Assert.Equal([3L, 1L, 2L], (await query(DateThenVersion())).Select(k => k.KeyMetadata.Version));
+            Assert.Equal([3L, 2L, 1L], (await query(VersionThenDate())).Select(k => k.KeyMetadata.Version));
         }
     }
 

@@ -7,6 +7,7 @@ using System.Text.Json.Nodes;
 using Hangfire;
 using Microsoft.Extensions.DependencyInjection;
 using PELRAVEL.EL.EncryptedContentManagement.Application.Housekeeping;
+using PELRAVEL.EL.EncryptedContentManagement.Application.Interfaces.Data;
 using PELRAVEL.EL.EncryptedContentManagement.Application.Models.Specifications;
 using PELRAVEL.EL.EncryptedContentManagement.Cryptography.Configuration;
 using PELRAVEL.EL.EncryptedContentManagement.Cryptography.Services;
@@ -151,6 +152,33 @@ public class DeviceJobsTests(ServiceHost service)
     }
 
     [Fact]
+    public async Task KeyRotation_KeepsAnAgencyWhoseCommitFailed_OutOfTheNextCommit()
+    {
+        Guid[] agencies = [Guid.NewGuid(), Guid.NewGuid()];
+        await service.QueryAsync(async data =>
+        {
+            foreach (var agency in agencies)
+            {
+                await data.ElKeys.CreateAsync(new ElKey
+                {
+                    AgencyId = agency, EncryptedPublicKey = "-", EncryptedPrivateKey = "-",
+                    KeyMetadata = new KeyMetadata { Date = DateTime.UtcNow.AddDays(-90), Hash = "-", Version = 1 }
+                });
+            }
+            return await data.CommitAsync();
+        });
+
+        using (var scope = service.Host.Services.CreateScope())
+        {
+            var flagOnForTheseAgencies = Fake<IFeatureFlagClient>.Of(args => agencies.Contains((Guid)args[1]));
+            var data = new FailingFirstCommit(scope.ServiceProvider.GetRequiredService<IUnitOfWork>());
+            await ActivatorUtilities.CreateInstance<ElKeyRotationManager>(scope.ServiceProvider, data, flagOnForTheseAgencies).ProcessAsync();
+        }
+
+        Assert.Equal([1, 2], (await Task.WhenAll(agencies.Select(ActiveElKeysAsync))).Select(keys => keys.Count).Order());
+    }
+
+    [Fact]
     public async Task Dashboard_SwaggerAndHealth_Answer()
     {
         var dashboard = await service.SendAsync(service.DeviceRequest(HttpMethod.Get, "/hangfire"));
@@ -160,7 +188,9 @@ public class DeviceJobsTests(ServiceHost service)
 
         Assert.Equal(HttpStatusCode.OK, dashboard.StatusCode);
         Assert.NotEqual(HttpStatusCode.OK, anonymousDashboard.StatusCode);
-        Assert.Contains("/api/ecm/devices", await swagger.Content.ReadAsStringAsync());
+        var document = await swagger.Content.ReadAsStringAsync();
+        Assert.Contains("/api/ecm/devices", document);
+        Assert.DoesNotContain("\"String\"", document);
         Assert.Equal(HttpStatusCode.OK, health.StatusCode);
     }
 

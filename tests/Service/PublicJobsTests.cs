@@ -13,11 +13,14 @@ public class PublicJobsTests(ServiceHost service)
     }
 
     [Fact]
-    public async Task ElKey_WithoutCertificate_IsRefused()
+    public async Task ElKey_WithoutCertificateOrTenant_IsRefused()
     {
         var response = await service.SendAsync(service.DeviceRequest(HttpMethod.Post, "/api/ecm/public-keys/el", withCertificate: false));
+        var withoutTenant = service.DeviceRequest(HttpMethod.Post, "/api/ecm/public-keys/el");
+        withoutTenant.Headers.Remove("X-WG-Tenant-Id");
 
         Assert.False(response.IsSuccessStatusCode);
+        Assert.Equal(System.Net.HttpStatusCode.Forbidden, (await service.SendAsync(withoutTenant)).StatusCode);
     }
 
     [Fact]

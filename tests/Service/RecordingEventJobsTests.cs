@@ -4,7 +4,11 @@ using System.Security.Cryptography;
 using System.Text.Json;
 using Hangfire;
 using Microsoft.Extensions.DependencyInjection;
+using PELRAVEL.EL.EncryptedContentManagement.Application.Exceptions;
 using PELRAVEL.EL.EncryptedContentManagement.Application.Extensions;
+using PELRAVEL.EL.EncryptedContentManagement.Application.Features.RecordingEvents.Commands.CreateRecordingEvent;
+using PELRAVEL.EL.EncryptedContentManagement.Application.Housekeeping;
+using PELRAVEL.EL.EncryptedContentManagement.Application.Interfaces.Data;
 using PELRAVEL.EL.EncryptedContentManagement.Application.Models.Cryptography;
 using PELRAVEL.EL.EncryptedContentManagement.Application.Models.Specifications;
 using PELRAVEL.EL.EncryptedContentManagement.Cryptography.Configuration;
@@ -14,6 +18,7 @@ using PELRAVEL.EL.EncryptedContentManagement.Domain.Models.Assets;
 using PELRAVEL.EL.EncryptedContentManagement.Domain.Models.RecordingEvents;
 using PELRAVEL.EL.EncryptedContentManagement.FileCompression.ZipArchives;
 using PELRAVEL.EL.EncryptedContentManagement.Infrastructure.ZipArchives;
+using PELRAVEL.EL.EncryptedContentManagement.Tests.Application;
 
 namespace PELRAVEL.EL.EncryptedContentManagement.Tests.Service;
 
@@ -54,6 +59,23 @@ public class RecordingEventJobsTests(ServiceHost service)
 
         Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
         Assert.Null(await EventAsync(reid));
+    }
+
+    [Fact]
+    public async Task CreateRecordingEvent_WithIdRotationOn_ForAnUnregisteredSerialNumber_IsNotFound()
+    {
+        var device = await DeviceAsync("SN-RE-5");
+        var reid = Reid(device);
+        await using var zip = await MetadataZipAsync(device, reid, "video.mp4", "clip"u8.ToArray(), true);
+        using var scope = service.Host.Services.CreateScope();
+        var context = new FakeRequestContext { AgencyId = service.AgencyId };
+        var keys = ActivatorUtilities.CreateInstance<RandomKeyDecryptor>(scope.ServiceProvider, context);
+        var handler = ActivatorUtilities.CreateInstance<CreateRecordingEventCommandHandler>(scope.ServiceProvider, context, keys, new FakeFeatureManager(true));
+
+        var error = await Assert.ThrowsAsync<ApplicationSecurityException>(() =>
+            handler.Handle(new CreateRecordingEventCommand(reid, zip, Hasher.GetMD5Hash(zip), device.DeviceId, device.KeyHash, "SN-RE-UNREGISTERED"), CancellationToken.None));
+
+        Assert.Equal(HttpStatusCode.NotFound, error.StatusCode);
     }
 
     [Fact]
@@ -115,6 +137,21 @@ public class RecordingEventJobsTests(ServiceHost service)
     }
 
     [Fact]
+    public async Task StateCapture_WithWrongTransferHash_IsRefusedAndStaysPending()
+    {
+        var device = await DeviceAsync("SN-SC-2");
+        var create = service.DeviceRequest(HttpMethod.Post, "/api/ecm/state-captures", device.Serial);
+        create.Content = JsonContent.Create(new { device.DeviceId, FileName = "capture.tar" });
+        var id = (await JsonAsync(await service.SendAsync(create))).GetProperty("id").GetGuid();
+
+        var upload = service.DeviceRequest(HttpMethod.Post, $"/api/ecm/state-captures/{id}/upload", device.Serial);
+        upload.Content = Form("Data", "capture.tar", new MemoryStream(RandomNumberGenerator.GetBytes(2048)), device.KeyHash, transferHash: new string('0', 32));
+
+        Assert.Equal(HttpStatusCode.BadRequest, (await service.SendAsync(upload)).StatusCode);
+        Assert.Equal(StateCaptureStatus.Pending, (await service.QueryAsync(d => d.StateCaptures.GetByIdAsync(id))).Status);
+    }
+
+    [Fact]
     public async Task RecordingEventCleanup_DeletesOldCompletedEvents()
     {
         var old = new RecordingEvent { AgencyId = service.AgencyId, Reid = $"SN-OLD:{Guid.NewGuid():N}", Status = RecordingEventStatus.Complete, CompletionTime = DateTime.UtcNow.AddDays(-30), StopDateTime = DateTime.UtcNow.AddDays(-30) };
@@ -125,6 +162,27 @@ public class RecordingEventJobsTests(ServiceHost service)
 
         await ServiceHost.WaitForAsync(async () => await EventAsync(old.Reid) == null, JobTimeout);
         Assert.False(await service.QueryAsync(d => d.Assets.AnyAsync(AssetSpecification.New(old.Files[0].Id))));
+    }
+
+    [Fact]
+    public async Task RecordingEventCleanup_KeepsAnEventWhoseCommitFailed_OutOfTheNextCommit()
+    {
+        var reids = new List<string>();
+        foreach (var serial in new[] { "SN-OLD-A", "SN-OLD-B" })
+        {
+            var old = new RecordingEvent { AgencyId = service.AgencyId, Reid = $"{serial}:{Guid.NewGuid():N}", Status = RecordingEventStatus.Complete, CompletionTime = DateTime.UtcNow.AddYears(-20), StopDateTime = DateTime.UtcNow.AddYears(-20) };
+            old.Files.Add(new Asset { Filename = "old.mp4", FileExtension = ".mp4", MediaType = "video/mp4", DigitalHash = "" });
+            await service.QueryAsync(async d => { await d.RecordingEvents.CreateAsync(old); return await d.CommitAsync(); });
+            reids.Add(old.Reid);
+        }
+
+        using (var scope = service.Host.Services.CreateScope())
+        {
+            var data = new FailingFirstCommit(scope.ServiceProvider.GetRequiredService<IUnitOfWork>());
+            await ActivatorUtilities.CreateInstance<RecordingEventCleaner>(scope.ServiceProvider, data, new EventCleanupConfiguration { IntervalToKeep = TimeSpan.FromDays(3650) }).CleanAsync();
+        }
+
+        Assert.Single(await Task.WhenAll(reids.Select(EventAsync)), e => e != null);
     }
 
     private record Device(string Serial, Guid DeviceId, string PublicKey, string KeyHash);
@@ -157,16 +215,24 @@ public class RecordingEventJobsTests(ServiceHost service)
 
     private async Task<HttpResponseMessage> CreateEventAsync(Device device, string reid, string fileName, byte[] asset, string transferHash = null, bool inCurrentTransfer = true)
     {
+        await using var zip = await MetadataZipAsync(device, reid, fileName, asset, inCurrentTransfer);
+        var request = service.DeviceRequest(HttpMethod.Post, "/api/ecm/recording-events", device.Serial);
+        request.Headers.Add("X-WG-Device-Id", device.DeviceId.ToString());
+        request.Content = Form("MetadataZip", $"{reid.Replace(':', '_')}.json.zip", zip, device.KeyHash, transferHash);
+        return await service.SendAsync(request);
+    }
+
+    /// <summary>
+    /// The encrypted metadata of an event with one file, as a device sends it.
+    /// </summary>
+    private static Task<Stream> MetadataZipAsync(Device device, string reid, string fileName, byte[] asset, bool inCurrentTransfer)
+    {
         var metadata = JsonSerializer.Serialize(new
         {
             Reid = reid, StopDateTime = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"), TotalFiles = 1,
             Files = new[] { new { Filename = fileName, FileExtension = Path.GetExtension(fileName), MediaType = "video/mp4", FileSize = asset.Length, DigitalHash = Convert.ToHexString(MD5.HashData(asset)), DigitalHashType = HashType.MD5, InCurrentTransfer = inCurrentTransfer } }
         });
-        await using var zip = await EncryptedZipAsync(device.PublicKey, $"{reid.Replace(':', '_')}.json.crypt", metadata);
-        var request = service.DeviceRequest(HttpMethod.Post, "/api/ecm/recording-events", device.Serial);
-        request.Headers.Add("X-WG-Device-Id", device.DeviceId.ToString());
-        request.Content = Form("MetadataZip", $"{reid.Replace(':', '_')}.json.zip", zip, device.KeyHash, transferHash);
-        return await service.SendAsync(request);
+        return EncryptedZipAsync(device.PublicKey, $"{reid.Replace(':', '_')}.json.crypt", metadata);
     }
 
     /// <summary>

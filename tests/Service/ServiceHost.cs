@@ -201,3 +201,30 @@ public sealed class ServiceHost : IAsyncLifetime
 public class ServiceCollection : ICollectionFixture<ServiceHost>
 {
 }
+
+/// <summary>
+/// The service's unit of work, but its first commit fails as a database error would.
+/// </summary>
+public class FailingFirstCommit(IUnitOfWork data) : IUnitOfWork
+{
+    private bool _failed;
+
+    public IRecordingEventRepository RecordingEvents => data.RecordingEvents;
+    public IAssetRepository Assets => data.Assets;
+    public IElKeyRepository ElKeys => data.ElKeys;
+    public IDvrKeyRepository DvrKeys => data.DvrKeys;
+    public IStateCaptureRepository StateCaptures => data.StateCaptures;
+    public IDeviceRegistrationRepository DeviceRegistrations => data.DeviceRegistrations;
+
+    public Task<int> CommitAsync()
+    {
+        if (_failed)
+        {
+            return data.CommitAsync();
+        }
+        _failed = true;
+        return Task.FromException<int>(new InvalidOperationException("The first commit fails."));
+    }
+
+    public void Rollback() => data.Rollback();
+}

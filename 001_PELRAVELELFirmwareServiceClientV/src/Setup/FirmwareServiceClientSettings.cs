@@ -17,7 +17,7 @@ public class FirmwareServiceClientSettings
     public bool IsOnPremise { get; set; }
 
     /// <summary>
-    /// Timeout in seconds. A value of 0 passes validation and gives a zero timeout.
+    /// Timeout in seconds; it must be greater than 0.
     /// </summary>
     public int TimeOut { get; init; } = 30;
 }

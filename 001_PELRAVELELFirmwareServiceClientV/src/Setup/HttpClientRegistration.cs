@@ -93,7 +93,7 @@ public static class HttpClientRegistration
         if (settings.Certificate == null)
             throw new ArgumentException("FirmwareServiceClientSettings.Certificate is required");
 
-        if (settings.TimeOut < 0)
-            throw new ArgumentException("FirmwareServiceClientSettings.TimeOut can't be less than 0");
+        if (settings.TimeOut <= 0)
+            throw new ArgumentException("FirmwareServiceClientSettings.TimeOut must be greater than 0");
     }
 }

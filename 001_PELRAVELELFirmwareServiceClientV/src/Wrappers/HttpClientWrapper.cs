@@ -125,12 +125,22 @@ public class HttpClientWrapper
         {
             var errorMessage = $"Api call failed on: {request.RequestUri}";
 
-            // An error body that is not valid JSON, or not a JSON object, makes JsonNode parsing
-            // throw, and that hides the FirmwareServiceResponseException.
+            // An error body that is not a JSON object, such as plain text, HTML or an array, is
+            // left out of the exception rather than hiding it.
             var content = await responseMessage.Content.ReadAsStringAsync();
 
             var correlationId = responseMessage.GetCorrelationId();
-            var nodeFromContent = !string.IsNullOrEmpty(content) ? JsonNode.Parse(content)?.AsObject() : null;
+            JsonObject nodeFromContent = null;
+            try
+            {
+                nodeFromContent = !string.IsNullOrEmpty(content) ? JsonNode.Parse(content) as JsonObject : null;
+            }
+            catch (JsonException)
+            {
+            }
+
+            // The response is not needed any more; a download leaves it open otherwise.
+            responseMessage.Dispose();
 
             throw new FirmwareServiceResponseException(responseMessage.StatusCode, errorMessage, correlationId, nodeFromContent);
         }

@@ -27,7 +27,7 @@ namespace PELRAVEL.EL.Hangfire.Extensions.Tests
             // prepare service and params for immadiate execution
             using var scope = _services.CreateScope();
             var instance = scope.ServiceProvider.GetService(job.Type) ?? Activator.CreateInstance(job.Type, GetConstructorParameters(scope.ServiceProvider, job.Type));
-            Task.Run(() => (Task)job.Method.Invoke(instance, job.Args.ToArray())).GetAwaiter().GetResult();
+            Task.Run(() => job.Method.Invoke(instance, job.Args.ToArray()) as Task ?? Task.CompletedTask).GetAwaiter().GetResult();
             return _jobId++.ToString();
         }
 

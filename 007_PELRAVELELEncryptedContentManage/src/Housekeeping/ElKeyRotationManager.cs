@@ -52,7 +52,7 @@ public class ElKeyRotationManager : IElKeyRotationManager
         foreach (var agencyKeys in groupedElKeys)
         {
             // Each agency is processed and committed separately, so a failure for one agency is
-            // logged and the loop moves on to the next.
+            // rolled back and logged, and the loop moves on to the next.
             try
             {
                 if (_featureFlagClient.IsFeatureEnabled("m500-usb-offload-key-rotation", agencyKeys.Key))
@@ -93,6 +93,7 @@ public class ElKeyRotationManager : IElKeyRotationManager
             }
             catch (Exception ex)
             {
+                _data.Rollback();
                 _logger.LogError(ex, "Unexpected error occurred while El key rotation process for tenant: {agencyId}.", agencyKeys.Key);
             }
         }

@@ -65,6 +65,7 @@ public class RecordingEventCleaner
             }
             catch (Exception e)
             {
+                _data.Rollback();
                 _logger.LogError(e, "Unexpected error occurred while cleaning up an old completed event {reid}.", recordingEvent.Reid);
             }
         }

@@ -23,14 +23,14 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Persistence.Database.Data
             
             queryable = spec.IncludeStrings.Aggregate(queryable, (accumulator, includeString) => accumulator.Include(includeString));
 
-            // Orderings are grouped by direction first. Each step sorts the filtered queryable,
-            // not the accumulator, so only the last ordering applies. An unknown direction throws.
-            queryable = spec.OrderCriterias.OrderBy(o => o.Type).Aggregate(queryable.AsQueryable(),
+            // Orderings apply in the order they were added: the first sorts the filtered queryable,
+            // each later one breaks its ties (ThenBy). An unknown direction throws.
+            queryable = spec.OrderCriterias.Aggregate(queryable.AsQueryable(),
                 (accumulator, orderCriteria) =>
                     orderCriteria.Type switch
                     {
-                        Application.Models.Specifications.OrderByType.Asc => queryable.OrderBy(orderCriteria.KeySelector),
-                        Application.Models.Specifications.OrderByType.Desc => queryable.OrderByDescending(orderCriteria.KeySelector),
+                        Application.Models.Specifications.OrderByType.Asc => accumulator == queryable ? queryable.OrderBy(orderCriteria.KeySelector) : ((IOrderedQueryable<TEntity>)accumulator).ThenBy(orderCriteria.KeySelector),
+                        Application.Models.Specifications.OrderByType.Desc => accumulator == queryable ? queryable.OrderByDescending(orderCriteria.KeySelector) : ((IOrderedQueryable<TEntity>)accumulator).ThenByDescending(orderCriteria.KeySelector),
                         _ => throw new NotImplementedException()
                     }
                 );

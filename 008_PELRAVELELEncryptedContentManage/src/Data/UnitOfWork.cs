@@ -41,5 +41,10 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Persistence.Database.Data
         {
             return await _context.SaveChangesAsync();
         }
+
+        public void Rollback()
+        {
+            _context.ChangeTracker.Clear();
+        }
     }
 }

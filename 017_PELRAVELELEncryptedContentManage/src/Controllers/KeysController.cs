@@ -113,12 +113,12 @@ public class KeysController : BaseController
     {
         // The tenant header serves as the agency id for the lookup.
         var query = new GetElPublicKeyQuery(agencyId, deviceSerialNumber);
-        var stream = await Mediator.Send(query);
+        using var stream = await Mediator.Send(query);
         // Content-Disposition has to be set before the body is written, or the header cannot be
         // sent.
         Response.Headers.ContentDisposition =
             "attachment;filename=\"elPublicKey.zip\"";
-        // The stream is not null-checked or disposed here, unlike the configuration endpoints.
+        // The stream is not null-checked here, unlike the configuration endpoints.
         await stream.CopyToAsync(Response.Body);
     }
 }

@@ -70,7 +70,7 @@ public class StateCapturesController : BaseController
 		// The force flag and the serial number go with the id; a null result leads to 204 below.
 		GetStateCaptureStatusQuery request = new(stateCaptureId, deviceSerialNumber, force);
 
-		Stream? responseStream = await Mediator.Send(request);
+		await using Stream? responseStream = await Mediator.Send(request);
 
 		if (responseStream == null)
 		{

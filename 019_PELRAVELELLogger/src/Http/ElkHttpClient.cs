@@ -62,9 +62,15 @@ namespace PELRAVEL.EL.Logger.Http
             _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
             var response = await _httpClient.PostAsync(requestUri, content, cancellationToken).ConfigureAwait(false);
 
-            // A 4xx response is rewritten to 204, so the sink treats the batch as delivered and
-            // does not resend it. The response body is logged through the global logger instead.
-            if (response.StatusCode is >= System.Net.HttpStatusCode.BadRequest and < System.Net.HttpStatusCode.InternalServerError)
+            // A rejected token is dropped from the cache and the 401 is returned, so the sink resends
+            // the batch, which then gets a new token.
+            if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
+            {
+                _idmService.ClearTokenCache();
+            }
+            // Any other 4xx response is rewritten to 204, so the sink treats the batch as delivered
+            // and does not resend it. The response body is logged through the global logger instead.
+            else if (response.StatusCode is >= System.Net.HttpStatusCode.BadRequest and < System.Net.HttpStatusCode.InternalServerError)
             {
                 var retryableLogger = Log.ForContext("SelfLog", true);
                 var textContent = await response.Content.ReadAsStringAsync(cancellationToken);

@@ -162,7 +162,7 @@ internal class AdditionalLogPropertiesBuilder
         if (!_additionalLogProperties.ContainsKey(AdditionalLogPropertiesNames.Severity)
             || (Enum.TryParse(_additionalLogProperties[AdditionalLogPropertiesNames.Severity].Value,
                     out Severity currentMinSeverity)
-                && currentMinSeverity < Severity.High))
+                && severity < currentMinSeverity))
             _additionalLogProperties[AdditionalLogPropertiesNames.Severity] =
                 new AdditionalLogProperty(AdditionalLogPropertiesNames.Severity, severity.ToString());
 

@@ -63,8 +63,23 @@ public static class AuthExtension
             events = new CertificateAuthenticationEvents();
         }
 
-        events.OnCertificateValidated += AuthenticationSucceededEvents.AuthenticationCertificateValidatedEvent;
-        events.OnAuthenticationFailed += AuthenticationFailedEvents.AuthenticationCertificateFailedEvent;
+        // The caller's handlers run first and are awaited; the expiry check, which accepts the
+        // certificate, runs only when the caller's handler has not refused or set aside the request.
+        var certificateValidated = events.OnCertificateValidated;
+        events.OnCertificateValidated = async context =>
+        {
+            await certificateValidated(context);
+            if (context.Result == null || context.Result.Succeeded)
+            {
+                await AuthenticationSucceededEvents.AuthenticationCertificateValidatedEvent(context);
+            }
+        };
+        var authenticationFailed = events.OnAuthenticationFailed;
+        events.OnAuthenticationFailed = async context =>
+        {
+            await authenticationFailed(context);
+            await AuthenticationFailedEvents.AuthenticationCertificateFailedEvent(context);
+        };
 
         services.AddAuthentication()
             .AddCertificate(options =>

@@ -43,12 +43,10 @@ public static class ServiceExtensions
     {
         config ??= new BuilderInitializationConfig();
 
+        // The forwarded client address and scheme are applied first, so logging and the HTTPS
+        // redirection see the caller and not the proxy.
+        app.UseForwardedHeaders();
         app.InitializeHttpLogger(actionCollectionProvider, config.EndpointSerialNumberRegex);
-
-        if (env.IsDevelopment() || env.EnvironmentName == LocalEnvironmentName)
-        {
-            app.UseDeveloperExceptionPage();
-        }
 
         app.UseWhen(context =>
                 !context.Request.Path.Equals("/") && !context.Request.Path.Equals(HealthCheckEndpoint),
@@ -64,13 +62,18 @@ public static class ServiceExtensions
             config.CustomExceptionHandler(app);
         }
 
+        // Inside the exception handler, so the developer page catches an exception first.
+        if (env.IsDevelopment() || env.EnvironmentName == LocalEnvironmentName)
+        {
+            app.UseDeveloperExceptionPage();
+        }
+
         if (config.UseHttpsRedirection)
         {
             app.UseHttpsRedirection();
         }
 
         app.UseHeaderPropagation();
-        app.UseForwardedHeaders();
         app.UseRouting();
         app.UseCors(builder =>
         {
@@ -156,9 +159,8 @@ public static class ServiceExtensions
 
         services.Configure<ForwardedHeadersOptions>(options =>
         {
+            // Only the default known proxies (loopback) are trusted to forward the client address.
             options.ForwardedHeaders = ForwardedHeaders.XForwardedFor | ForwardedHeaders.XForwardedProto;
-            options.KnownNetworks.Clear();
-            options.KnownProxies.Clear();
         });
 
         services.AddCors();

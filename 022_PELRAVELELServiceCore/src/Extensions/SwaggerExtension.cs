@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Builder;
 using PELRAVEL.EL.ServiceCore.AccessControl.Authorization.Authorizators;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
+using Microsoft.Extensions.Options;
 using Microsoft.OpenApi.Models;
 using Newtonsoft.Json;
 using Swashbuckle.AspNetCore.SwaggerGen;
@@ -95,7 +96,11 @@ public static class SwaggerExtension
         app.UseSwagger(o => o.RouteTemplate = $"/{serviceName.ToLower()}/swagger/{{documentName}}/swagger.json");
         app.UseSwaggerUI(c =>
         {
-            c.SwaggerEndpoint($"/{serviceName.ToLower()}/swagger/v1/swagger.json", $"{serviceName} API");
+            // The documents registered by InitializeSwagger, named after the major version (v1, v2...).
+            foreach (var documentName in app.ApplicationServices.GetRequiredService<IOptions<SwaggerGenOptions>>().Value.SwaggerGeneratorOptions.SwaggerDocs.Keys)
+            {
+                c.SwaggerEndpoint($"/{serviceName.ToLower()}/swagger/{documentName}/swagger.json", $"{serviceName} API");
+            }
             c.RoutePrefix = $"{serviceName.ToLower()}/swagger";
         });
     }

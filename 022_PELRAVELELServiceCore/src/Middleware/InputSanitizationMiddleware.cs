@@ -110,9 +110,10 @@ internal class InputSanitizationMiddleware
         // Null or empty input is returned unchanged.
         if (!string.IsNullOrEmpty(dirtyString))
         {
-            // One pass per string, so removal can join fragments into new matches: "<<>>" loses
-            // all four marks, but ".<." becomes "..".
-            return InvalidStrings.Aggregate(dirtyString, (current, substring) => current.Replace(substring, string.Empty));
+            // One pass per string can join fragments into new matches (".<." becomes ".."), so the
+            // passes repeat until nothing more is removed.
+            var sanitizedString = InvalidStrings.Aggregate(dirtyString, (current, substring) => current.Replace(substring, string.Empty));
+            return sanitizedString == dirtyString ? sanitizedString : Sanitize(sanitizedString);
         }
 
         return dirtyString;

@@ -30,14 +30,15 @@ internal static class SpecificationEvaluator
             (accumulator, includeString) => accumulator.Include(includeString)
         );
 
+        // Orderings apply in the order they were added: the first sorts the filtered queryable, each
+        // later one breaks its ties (ThenBy).
         queryable = spec.OrderCriterias
-            .OrderBy(o => o.Type)
             .Aggregate(
                 queryable,
                 (accumulator, orderCriteria) => orderCriteria.Type switch
                 {
-                    OrderByType.Asc => queryable.OrderBy(orderCriteria.KeySelector),
-                    OrderByType.Desc => queryable.OrderByDescending(orderCriteria.KeySelector),
+                    OrderByType.Asc => accumulator == queryable ? queryable.OrderBy(orderCriteria.KeySelector) : ((IOrderedQueryable<TEntity>)accumulator).ThenBy(orderCriteria.KeySelector),
+                    OrderByType.Desc => accumulator == queryable ? queryable.OrderByDescending(orderCriteria.KeySelector) : ((IOrderedQueryable<TEntity>)accumulator).ThenByDescending(orderCriteria.KeySelector),
                     _ => throw new NotImplementedException()
                 }
             );

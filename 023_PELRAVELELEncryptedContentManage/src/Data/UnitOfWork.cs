@@ -43,4 +43,9 @@ internal class UnitOfWork : IUnitOfWork
     {
         return await _context.SaveChangesAsync();
     }
+
+    public void Rollback()
+    {
+        _context.ChangeTracker.Clear();
+    }
 }

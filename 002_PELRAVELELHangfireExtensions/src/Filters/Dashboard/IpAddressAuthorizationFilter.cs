@@ -82,7 +82,7 @@ internal class IpAddressAuthorizationFilter : IDashboardAuthorizationFilter
         {
             _logger.LogSecurityInformation(
                 "Ip: {srcIP} is allowed",
-                Enums.RequestResults.AccessDenied,
+                Enums.RequestResults.Success,
                 "",
                 "",
                 null,

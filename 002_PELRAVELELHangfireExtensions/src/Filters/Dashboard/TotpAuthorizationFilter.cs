@@ -99,7 +99,7 @@ internal class TotpAuthorizationFilter : IDashboardAuthorizationFilter
 
             _logger.LogSecurityInformation(
                 "OTP code validation succeeded. Ip: " + remoteIp + " is authorized. User: " + sanitizedUserId,
-                Enums.RequestResults.AccessDenied);
+                Enums.RequestResults.Success);
         }
         else
         {

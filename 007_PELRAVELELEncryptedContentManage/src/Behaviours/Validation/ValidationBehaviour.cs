@@ -31,11 +31,11 @@ public class ValidationBehaviour<TRequest, TResponse> : IPipelineBehavior<TReque
             {
                 // Limits each validator to rules in the current phase's rule set, so a rule
                 // outside any named set falls under Default.
-                var context = new ValidationContext<TRequest>(request, new(), ValidatorOptions.Global.ValidatorSelectors.RulesetValidatorSelectorFactory(new[] { validationPhase }));
+                var selector = ValidatorOptions.Global.ValidatorSelectors.RulesetValidatorSelectorFactory(new[] { validationPhase });
 
-                // All validators of one phase run concurrently against the same context, and their
-                // errors are merged before deciding.
-                var validationResults = (await Task.WhenAll(_validators.Select(v => v.ValidateAsync(context, cancellationToken))))
+                // All validators of one phase run concurrently, each with a context of its own, and
+                // their errors are merged before deciding.
+                var validationResults = (await Task.WhenAll(_validators.Select(v => v.ValidateAsync(new ValidationContext<TRequest>(request, new(), selector), cancellationToken))))
                     .SelectMany(r => r.Errors)
                     .Where(f => f != null)
                     .ToList();

@@ -15,5 +15,10 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Application.Interfaces.Data
         IDeviceRegistrationRepository DeviceRegistrations { get; }
 
         Task<int> CommitAsync();
+
+        /// <summary>
+        /// Drops the pending changes, so a failed step is not committed with a later one.
+        /// </summary>
+        void Rollback();
     }
 }

@@ -41,7 +41,7 @@ namespace PELRAVEL.EL.EncryptedContentManagement.WebAPI.Swagger.OperationFilters
                     Name = attribute.Key,
                     In = ParameterLocation.Header,
                     Required = attribute.IsRequired,
-                    Schema = new OpenApiSchema { Type = "String" }
+                    Schema = new OpenApiSchema { Type = "string" }
                 });
             }
         }

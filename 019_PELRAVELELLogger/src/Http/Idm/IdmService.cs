@@ -46,6 +46,11 @@ internal class IdmService : IIdmService
     {
         var expirationTime = TimeSpan.FromSeconds(idmToken.ExpiresIn)
             .Subtract(TimeSpan.FromMinutes(ExpirationBufferInMinutes));
+        // A token that lives no longer than the buffer is not cached; the next post asks for one.
+        if (expirationTime <= TimeSpan.Zero)
+        {
+            return;
+        }
 
         _cache.Set(TokenKey, idmToken.AccessToken,
             new MemoryCacheEntryOptions

@@ -196,7 +196,7 @@ public class CreateRecordingEventCommandHandler : IRequestHandler<CreateRecordin
 
             return recordingEvent;
         }
-        catch (Exception ex)
+        catch (Exception ex) when (ex is not ApplicationSecurityException)
         {
             throw new ServiceApplicationException("Invalid metadata zip file.", "InvalidData", ex);
         }

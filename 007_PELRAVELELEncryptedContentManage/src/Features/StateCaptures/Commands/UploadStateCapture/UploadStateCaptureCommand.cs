@@ -6,7 +6,7 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Application.Features.StateCaptu
 {
     /// <summary>
     /// Carries an encrypted capture upload. KeyHash is handed to file encryption, and TransferHash
-    /// is only checked for being non-empty.
+    /// must be the MD5 of Data.
     /// </summary>
     public class UploadStateCaptureCommand : ICommand<StateCaptureDto>
     {

@@ -1,4 +1,5 @@
 using Hangfire;
+using FluentValidation.Results;
 using Microsoft.Extensions.Logging;
 using PELRAVEL.EL.EncryptedContentManagement.Application.Interfaces.Cryptography;
 using PELRAVEL.EL.EncryptedContentManagement.Application.Interfaces.Data;
@@ -15,6 +16,7 @@ using PELRAVEL.EL.EncryptedContentManagement.Domain.Models.Files;
 using PELRAVEL.EL.EncryptedContentManagement.Application.Models.Specifications;
 using PELRAVEL.EL.EncryptedContentManagement.Application.Extensions;
 using PELRAVEL.EL.EncryptedContentManagement.Application.Helpers;
+using PELRAVEL.EL.EncryptedContentManagement.Application.Exceptions;
 using PELRAVEL.EL.EncryptedContentManagement.Domain.Models.StateCaptures;
 
 namespace PELRAVEL.EL.EncryptedContentManagement.Application.Features.StateCaptures.Commands.UploadStateCapture
@@ -44,6 +46,16 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Application.Features.StateCaptu
 
         public async Task<StateCaptureDto> Handle(UploadStateCaptureCommand request, CancellationToken cancellationToken)
         {
+            // The transfer hash is the MD5 of the uploaded bytes, as for assets; case is ignored.
+            if (!request.TransferHash.Equals(_hasher.GetMD5Hash(request.Data), StringComparison.OrdinalIgnoreCase))
+            {
+                throw new ApplicationValidationException(
+                    new[] { new ValidationFailure(nameof(request.TransferHash), "Transfer hash mismatch.") { ErrorCode = "InvalidData" } },
+                    "Data", nameof(UploadStateCaptureCommand));
+            }
+
+            request.Data.Position = 0;
+
             // The async flow option lets the scope follow the awaits. Without it, the scope would
             // not stay current after the first await.
             using (var transactionScope = new TransactionScope(TransactionScopeAsyncFlowOption.Enabled))
