@@ -25,7 +25,7 @@ public class LoggerTests
     }
 
     [Fact]
-    public void SerilogSecurityEntries_KeepTheirException_AtEveryLevel()
+    public void SerilogSecurityEntries_KeepTheirException_AtInformationAndWarning()
     {
         var events = new Events();
         ILogger logger = new LoggerConfiguration().WriteTo.Sink(events).CreateLogger();
