@@ -57,5 +57,5 @@ dotnet run --no-build --project stubs/EmApi -- --urls "http://127.0.0.1:$EMAPI_P
 EMAPI_PID=$!
 trap 'kill $EMAPI_PID 2>/dev/null || true' EXIT
 
-cd 004_PELRAVELELEncryptedContentManage/bin/Debug/net10.0
+cd PELRAVEL.EL.EncryptedContentManagement.VMEX/bin/Debug/net10.0
 ASPNETCORE_URLS="http://127.0.0.1:$PORT" dotnet PELRAVEL.EL.EncryptedContentManagement.VMEX.dll
