@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts ECM for VMEX on this machine with what it needs from stubs/: a PostgreSQL cluster migrated
-# by the 011 bundle, the EM API replacement (stubs/EmApi), and a local CA with a device certificate
+# by the PostgreSQL migrations bundle, the EM API replacement (stubs/EmApi), and a local CA with a device certificate
 # and the EM API client certificate, all made at run time under $ECM_RUN (default /tmp/ecm-run).
 # The service listens on http://127.0.0.1:$ECM_PORT (default 5000); devices reach it as through the
 # on-prem proxy (see README). Stops the EM API replacement when the service stops.
@@ -28,7 +28,7 @@ psql -h 127.0.0.1 -p "$PGPORT" -U postgres -tAc "select 1 from pg_database where
 CONNECTION="Host=127.0.0.1;Port=$PGPORT;Database=ecm;Username=postgres"
 
 dotnet build ECM.slnx -v q -nologo
-dotnet run --no-build --project 011_part -- --connection "$CONNECTION"
+dotnet run --no-build --project PELRAVEL.EL.EncryptedContentManagement.Persistence.PostgreSql.MigrationsBundle -- --connection "$CONNECTION"
 
 # Certificates: a local CA, a device certificate it signs, and the EM API client certificate (PFX).
 if [ ! -f "$RUN/ca.crt" ]; then
