@@ -1,5 +1,4 @@
 using System.Net;
-using System.Text.Json.Nodes;
 using PELRAVEL.EL.FirmwareService.Client.V2.Exceptions;
 using PELRAVEL.EL.FirmwareService.Client.V2.Interfaces;
 using PELRAVEL.EL.FirmwareService.Domain.Responses.EncryptedFirmware;
@@ -13,11 +12,11 @@ public class FirmwareServiceMockClient : IEncryptedFirmwareServiceHttpClient
     {
         // The fixed NotFound status lets callers treat this like a normal firmware-service
         // failure; a new GUID is used as the correlation id on every call.
-        throw new FirmwareServiceResponseException(HttpStatusCode.NotFound, "Firmware feature is not supported by VMEX ECM", Guid.NewGuid().ToString(), (JsonObject)null, null);
+        throw new FirmwareServiceResponseException(HttpStatusCode.NotFound, "Firmware feature is not supported by VMEX ECM", Guid.NewGuid().ToString(), null, null);
     }
 
     public Task<File> DownloadEncryptedFile(Guid agencyId, Guid firmwareId)
     {
-        throw new FirmwareServiceResponseException(HttpStatusCode.NotFound, "Firmware feature is not supported by VMEX ECM", Guid.NewGuid().ToString(), (JsonObject)null, null);
+        throw new FirmwareServiceResponseException(HttpStatusCode.NotFound, "Firmware feature is not supported by VMEX ECM", Guid.NewGuid().ToString(), null, null);
     }
 }
