@@ -39,8 +39,7 @@ namespace PELRAVEL.EL.EncryptedContentManagement.FileCompression.ZipArchives
 					byte[] d = stream.ToArray();
 					// Decoded with the platform default encoding; on .NET 8 that is UTF-8, so
 					// other encodings may decode wrongly.
-					string s = Encoding.Default.GetString(d);
-					return s;
+					return Encoding.Default.GetString(d);
 				}
 			}
 		}
