@@ -36,10 +36,10 @@ namespace PELRAVEL.EL.EncryptedContentManagement.FileCompression.ZipArchives
 				using (var entry = _archiveEntry.OpenEntryStream())
 				{
 					entry.CopyTo(stream);
-					byte[] d = stream.ToArray();
+					byte[] bytes = stream.ToArray();
 					// Decoded with the platform default encoding; on .NET 8 that is UTF-8, so
 					// other encodings may decode wrongly.
-					return Encoding.Default.GetString(d);
+					return Encoding.Default.GetString(bytes);
 				}
 			}
 		}
