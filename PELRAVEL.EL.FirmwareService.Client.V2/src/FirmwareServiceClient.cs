@@ -220,11 +220,11 @@ internal class FirmwareServiceClient : HttpClientWrapper, IFirmwareServiceClient
     /// <summary>
     /// Headers.Add throws if the value has an invalid header format.
     /// </summary>
-    private static void TryAddUserIdHeader(string userName, HttpRequestMessage request)
+    private static void TryAddUserIdHeader(string userId, HttpRequestMessage request)
     {
-        if (!string.IsNullOrEmpty(userName))
+        if (!string.IsNullOrEmpty(userId))
         {
-            request.Headers.Add("X-WG-User-Id", userName);
+            request.Headers.Add("X-WG-User-Id", userId);
         }
     }
 }
