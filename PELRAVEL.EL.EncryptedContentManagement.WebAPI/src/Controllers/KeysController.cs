@@ -91,8 +91,8 @@ public class KeysController : BaseController
         HttpContext.Request.Headers.TryGetValue("X-WG-Device-SN", out var devEsn);
         // Both headers come in as StringValues; an absent header gives an empty value rather than
         // an error.
-        HttpContext.Request.Headers.TryGetValue("X-WG-Device-Id", out var devieId);
-        var command = new CreateDvrKeyCommand(devieId, devEsn, stream, request.KeyHash);
+        HttpContext.Request.Headers.TryGetValue("X-WG-Device-Id", out var deviceId);
+        var command = new CreateDvrKeyCommand(deviceId, devEsn, stream, request.KeyHash);
 
         await Mediator.Send(command);
         // Returns 201 without a location or body.
