@@ -103,7 +103,7 @@ namespace PELRAVEL.EL.EncryptedContentManagement.WebAPI.Middlewares
                     break;
                 case ApplicationSecurityException ex:
                     // Security failures are logged as a security warning. The reply uses the
-                    // exception's own status code, always with InvalidData.
+                    // exception's own status code, always with ValidationError.
                     _logger.LogSecurityWarning(ex.Message, RequestResults.Fail, "N/A", "application", ex);
 
                     statusCode = ex.StatusCode;

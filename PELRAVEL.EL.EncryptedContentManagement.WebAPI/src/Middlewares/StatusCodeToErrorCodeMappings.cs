@@ -16,8 +16,8 @@ namespace PELRAVEL.EL.EncryptedContentManagement.WebAPI.Middlewares
                 throw new ArgumentException($"Cannot map non error status code to error code", nameof(statusCode));
             }
 
-            // 404 maps to NotFound and 409 to AlreadyExists. Other 4xx codes map to InvalidData
-            // and 5xx codes to InternalServerError; for example, 422 maps to InvalidData.
+            // 404 maps to NotFoundError and 409 to Conflict. Other 4xx codes map to ValidationError
+            // and 5xx codes to InternalServerError; for example, 422 maps to ValidationError.
             return statusCode switch
             {
                 HttpStatusCode.NotFound => ErrorCodes.NotFoundError,

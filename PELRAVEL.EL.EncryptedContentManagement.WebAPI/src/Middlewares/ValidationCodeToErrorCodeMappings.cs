@@ -6,7 +6,7 @@ namespace PELRAVEL.EL.EncryptedContentManagement.WebAPI.Middlewares
     {
         public static ErrorCodes Map(string code)
         {
-            // Any code other than NotFound, including null or unknown codes, maps to InvalidData.
+            // Any code other than NotFound, including null or unknown codes, maps to ValidationError.
             return code switch
             {
                 "NotFound" => ErrorCodes.NotFoundError,
