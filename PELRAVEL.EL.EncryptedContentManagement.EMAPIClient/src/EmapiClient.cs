@@ -227,7 +227,7 @@ public class EmapiClient : IRecordingEventsClient, IConfigurationsClient, IDevic
                     }
 
                     // Blob storage returns no service envelope, so the result is built locally and
-                    // marked Completed once the PUT succeeds.
+                    // marked Complete once the PUT succeeds.
                     return new UploadAssetResponse
                     {
                         AssetId = assetId,
