@@ -82,9 +82,9 @@ public class StateCapturesEmapiClient(
     {
         _logger.LogInformation("Sending upload state capture request to EMAPI.");
 
-        var baseUrl = $"api/devices/{request.DeviceId}/stateCaptures/{request.StateCaptureId}?api-version={_settings.ApiVersion}";
+        var url = $"api/devices/{request.DeviceId}/stateCaptures/{request.StateCaptureId}?api-version={_settings.ApiVersion}";
 
-        using var httpRequest = new HttpRequestMessage(HttpMethod.Post, baseUrl);
+        using var httpRequest = new HttpRequestMessage(HttpMethod.Post, url);
         httpRequest.Headers.Add("X-WG-Tenant-Id", _requestContext.AgencyId.ToString());
 
         // The part name and file name are both "Data", which is the form field this endpoint
@@ -134,10 +134,10 @@ public class StateCapturesEmapiClient(
 
         // Blob storage returns no capture body, so the result is built from the request and
         // carries only the Id.
-        var deserializedResponse = new StateCaptureResponse { Id = request.StateCaptureId };
+        var stateCaptureResponse = new StateCaptureResponse { Id = request.StateCaptureId };
 
         _logger.LogInformation("Upload state capture request to blob storage has succeeded.");
 
-        return deserializedResponse;
+        return stateCaptureResponse;
     }
 }
