@@ -27,12 +27,8 @@ namespace PELRAVEL.DM.EncryptedContentManagement.Context
             }
         }
 
-        //
-        // Summary:
-        //     Gets or sets RequestContext.
-        //
-        // Remarks:
-        //     AsyncLocal allows the value of a variable to flow without out passing any arguments
+        // Holds the current RequestContext. AsyncLocal allows the value of a variable to flow
+        // without passing any arguments.
         private static AsyncLocal<RequestContextHolder> _requestContext = new AsyncLocal<RequestContextHolder>();
 
         private class RequestContextHolder 
