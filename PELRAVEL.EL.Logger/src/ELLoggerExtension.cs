@@ -144,7 +144,7 @@ namespace PELRAVEL.EL.Logger
                     logger.WriteTo.Http($"https://{settings.Url}",
                         queueLimitBytes: 83_886_000,
                         logEventsInBatchLimit: 1000,
-                        batchSizeLimitBytes: 838_860,
+                        batchSizeLimitBytes: Internal.Configuration.Constants.KibanaMaxSizeInBytes,
                         httpClient: new ElkHttpClient(new IdmService(settings.Idm)),
                         configuration: configuration,
                         textFormatter: new CPEApiTextFormatter(settings.Application,
