@@ -9,7 +9,7 @@ namespace PELRAVEL.EL.Logger.Enrichers;
 /// </summary>
 internal class RemovePropertiesEnricher : ILogEventEnricher
 {
-    public void Enrich(LogEvent logEvent, ILogEventPropertyFactory e)
+    public void Enrich(LogEvent logEvent, ILogEventPropertyFactory propertyFactory)
     {
         logEvent.RemovePropertyIfPresent("EventId");
         logEvent.RemovePropertyIfPresent("ElasticApmServiceVersion");
