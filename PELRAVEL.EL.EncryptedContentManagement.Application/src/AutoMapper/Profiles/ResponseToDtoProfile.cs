@@ -20,7 +20,7 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Application.AutoMapper.Profiles
             // Any status other than Complete is reported as Unknown, so intermediate states never
             // reach the caller.
             CreateMap<AssetStatusResponse, AssetStatusDto>()
-                .ForMember(dto => dto.Status, opt => opt.MapFrom(r => ((AssetStatusType)r.Status == AssetStatusType.Complete ? (AssetStatusType)r.Status : AssetStatusType.Unknown)));
+                .ForMember(dto => dto.Status, opt => opt.MapFrom(r => (r.Status == AssetStatusType.Complete ? r.Status : AssetStatusType.Unknown)));
 
             // The package data link is built from FirmwareId alone as a relative path.
             CreateMap<GetDeviceFirmwareResponse, DeviceLatestFirmwareDto>()
