@@ -101,8 +101,7 @@ public class DvrKeyFactory : IDvrKeyFactory
             var randomKey = await _randomKeyDecryptor.DecryptAsync(encryptedRandomKey, keyHash);
             var icvPublicKeyEncrypted = (await zipReader.Unzip("icvPublicKey.pem.crypt")).GetStringData();
 
-            var decryptedKey = await _decryptor.DecryptWithAesAsync(randomKey, icvPublicKeyEncrypted);
-            return decryptedKey;
+            return await _decryptor.DecryptWithAesAsync(randomKey, icvPublicKeyEncrypted);
         }
 
         var unzippedFile = await zipReader.Unzip("icvPublicKey.pem");

@@ -16,10 +16,8 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Application.Models.Specificatio
         /// </summary>
         public static Specification<StateCapture> New(Guid agencyId)
         {
-            var query = new StateCaptureSpecification()
+            return new StateCaptureSpecification()
                                     .WithAgencyId(agencyId);
-
-            return query;
         }
 
         /// <summary>

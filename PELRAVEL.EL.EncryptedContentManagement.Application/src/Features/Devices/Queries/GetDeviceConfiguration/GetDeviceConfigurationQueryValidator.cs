@@ -28,10 +28,7 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Application.Features.Devices.Qu
             {
                 RuleFor(c => c)
                     .MustExistAsync(x =>
-                    {
-                        var spec = new DvrKeySpecification().WithDeviceSerialNumber(x.DeviceSerialNumber);
-                        return spec;
-                    }, _dvrKeyRepository)
+                        new DvrKeySpecification().WithDeviceSerialNumber(x.DeviceSerialNumber), _dvrKeyRepository)
                     .OverridePropertyName(nameof(DvrKey));
             });
         }

@@ -170,9 +170,7 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Application.Features.StateCaptu
             request.Data = decryptedData;
             request.UploadUrl = uploadUrl;
 
-            var response = await _stateCapturesClient.UploadAsync(request);
-
-            return response;
+            return await _stateCapturesClient.UploadAsync(request);
         }
 
         /// <summary>
@@ -199,9 +197,7 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Application.Features.StateCaptu
                 // The per-capture random key is decrypted using the agency and the capture's
                 // KeyHash, and that key then decrypts the data with AES.
                 var randomKey = await _randomKeyDecryptor.DecryptAsync(encryptedRandomKey, _requestContext.AgencyId, stateCapture.KeyHash);
-                var data = await _decryptor.DecryptWithAesAsync(randomKey, encryptedData);
-
-                return data;
+                return await _decryptor.DecryptWithAesAsync(randomKey, encryptedData);
             }
             catch (Exception ex)
             {
@@ -220,9 +216,7 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Application.Features.StateCaptu
         {
             var data = _mapper.Map<CreateStateCaptureRequest>(stateCapture);
 
-            var stateCaptureResponse = await _stateCapturesClient.CreateAsync(data);
-
-            return stateCaptureResponse;
+            return await _stateCapturesClient.CreateAsync(data);
         }
     }
 }
