@@ -61,7 +61,7 @@ public class SendAssetCommandHandler : IRequestHandler<SendAssetCommand, Unit>
     {
         // The recording event must be included, since both the agency and the storage path come
         // from it.
-        var asset = await _data.Assets.FirstOrDefaultAsync(SpecificationExtensions.IncludeRecordingEvent(AssetSpecification.New(request.AssetId)));
+        var asset = await _data.Assets.FirstOrDefaultAsync(AssetSpecification.New(request.AssetId).IncludeRecordingEvent());
 
         // A missing asset ends the job quietly instead of throwing, so a retry does not loop on a
         // deleted row.
