@@ -43,12 +43,12 @@ public class ElKeyResolver : IElKeyResolver
         // repository's failure instead of a null.
         var result = (await _repository.FirstAsync(query));
 
-        var encryptedPrivateKey = await _decryptor.DecryptWithAesAsync(result.EncryptedPrivateKey);
+        var privateKey = await _decryptor.DecryptWithAesAsync(result.EncryptedPrivateKey);
         
         // Add throws on a duplicate key; the instance is not guarded against concurrent calls that
         // both miss the cache.
-        _agencyPrivateKeyMappings.Add(_requestContext.AgencyId, encryptedPrivateKey);
+        _agencyPrivateKeyMappings.Add(_requestContext.AgencyId, privateKey);
 
-        return encryptedPrivateKey;
+        return privateKey;
     }
 }

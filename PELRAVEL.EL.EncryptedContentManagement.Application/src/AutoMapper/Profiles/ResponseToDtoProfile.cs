@@ -15,7 +15,7 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Application.AutoMapper.Profiles
             // Asset statuses are exposed as Files; Status is mapped from the same-named member.
             CreateMap<RecordingEventStatusResponse, RecordingEventStatusDto>()
                 .ForMember(dto => dto.Files, opt => opt.MapFrom(r => r.AssetStatuses))
-                .ForMember(dto => dto.Status, opt => opt.MapFrom(dto => dto.Status));
+                .ForMember(dto => dto.Status, opt => opt.MapFrom(r => r.Status));
 
             // Any status other than Complete is reported as Unknown, so intermediate states never
             // reach the caller.

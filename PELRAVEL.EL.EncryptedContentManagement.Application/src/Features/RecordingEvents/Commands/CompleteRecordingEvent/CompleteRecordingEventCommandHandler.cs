@@ -80,7 +80,7 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Application.Features.RecordingE
 
             // Force only matters when the event was found and the feature is not Vmex. An event
             // missing locally always falls back to the external status lookup.
-            CompleteRecordingEventDto completeRecordingEventResponse = (request.Force, recordingEvent != null, _featureManager.IsVmex()) switch
+            CompleteRecordingEventDto completeRecordingEventDto = (request.Force, recordingEvent != null, _featureManager.IsVmex()) switch
             {
                 (false, true, _) => await HandleFoundRecordingEventAsync(recordingEvent),
                 (true, true, true) => await HandleFoundRecordingEventAsync(recordingEvent),
@@ -88,12 +88,12 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Application.Features.RecordingE
                 (_, false, _) => await HandleNotFoundRecordingEventAsync(request)
             };
 
-            if (completeRecordingEventResponse == null)
+            if (completeRecordingEventDto == null)
             {
                 return null;
             }
 
-            return await EncryptResponseAsync(completeRecordingEventResponse, request.DeviceSerialNumber);
+            return await EncryptResponseAsync(completeRecordingEventDto, request.DeviceSerialNumber);
         }        
         
         /// <summary>

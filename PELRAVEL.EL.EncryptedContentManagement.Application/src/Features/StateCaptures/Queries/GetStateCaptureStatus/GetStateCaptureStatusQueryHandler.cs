@@ -73,12 +73,12 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Application.Features.StateCaptu
 
             _logger.LogInformation("Encrypting asset status response");
 
-            var key = new DvrKeySpecification()
+            var dvrKeySpecification = new DvrKeySpecification()
                 .WithDeviceSerialNumber(request.DeviceSerialNumber);
 
             // FirstAsync is expected to throw when the device has no DVR key, unlike the null
             // returns above.
-            var dvrKey = await _data.DvrKeys.FirstAsync(key);
+            var dvrKey = await _data.DvrKeys.FirstAsync(dvrKeySpecification);
 
             // The stored public key is itself AES-encrypted at rest and has to be decrypted before
             // use.
@@ -92,17 +92,17 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Application.Features.StateCaptu
 
             var dto = _mapper.Map<StateCaptureStatusDto>(stateCapture);
 
-            var recordingEventStatus = await _serializerFactory.Create("application/json").SerializeAsync(new { stateCapture = dto });
-            var encryptedRecordingEventStatus = await _encryptor.EncryptWithAesAsync(randomKey, recordingEventStatus);
+            var stateCaptureStatus = await _serializerFactory.Create("application/json").SerializeAsync(new { stateCapture = dto });
+            var encryptedStateCaptureStatus = await _encryptor.EncryptWithAesAsync(randomKey, stateCaptureStatus);
 
             // Colons are replaced with underscores so the capture's file name can be used as a zip
             // entry name.
-            using var recordingEventStatusZipEntry = new ZipEntry(Constants.ZipFileNames.EncryptedStatusJson(stateCapture.FileName.Replace(":", "_")), encryptedRecordingEventStatus);
+            using var stateCaptureStatusZipEntry = new ZipEntry(Constants.ZipFileNames.EncryptedStatusJson(stateCapture.FileName.Replace(":", "_")), encryptedStateCaptureStatus);
             // The device expects this fixed entry name to find the wrapped password.
             using var randomKeyZipEntry = new ZipEntry("randPassword.crypt", encryptedRandomKey);
 
             return await _zipFactory
-                .CreateAsync(recordingEventStatusZipEntry, randomKeyZipEntry);
+                .CreateAsync(stateCaptureStatusZipEntry, randomKeyZipEntry);
 
         }
     }
