@@ -81,7 +81,7 @@ public class GetRecordingEventStatusCommandHandler : IRequestHandler<GetRecordin
                     recordingEvent.Reid, _requestContext.AgencyId);
 
             // Statuses are changed on the tracked entities only; nothing here commits them.
-            UpdateRecordingEventStatusAsync(recordingEvent, assets, recordingEventStatusResponse);
+            UpdateRecordingEventStatus(recordingEvent, assets, recordingEventStatusResponse);
 
             return _mapper.Map<RecordingEventStatusDto>(recordingEvent);
         }
@@ -93,10 +93,10 @@ public class GetRecordingEventStatusCommandHandler : IRequestHandler<GetRecordin
         }
     }
 
-    private void UpdateRecordingEventStatusAsync(
+    private void UpdateRecordingEventStatus(
         RecordingEvent recordingEvent, IEnumerable<Asset> assets, RecordingEventStatusResponse response)
     {
-        UpdateAssetStatusesAsync(assets, response.AssetStatuses);
+        UpdateAssetStatuses(assets, response.AssetStatuses);
 
         // Completion is one-way here: an already complete event keeps its first CompletionTime,
         // and a non-complete response never reverts it.
@@ -108,7 +108,7 @@ public class GetRecordingEventStatusCommandHandler : IRequestHandler<GetRecordin
         }
     }
 
-    private void UpdateAssetStatusesAsync(IEnumerable<Asset> assets, IEnumerable<AssetStatusResponse> assetStatusResponses)
+    private void UpdateAssetStatuses(IEnumerable<Asset> assets, IEnumerable<AssetStatusResponse> assetStatusResponses)
     {
         foreach (var assetStatusResponse in assetStatusResponses)
         {
