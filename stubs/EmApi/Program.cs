@@ -1,4 +1,4 @@
-// Stands in for the EM API, the remote server that the EM API clients (006 EmapiClient and
+// Stands in for the EM API, the remote server that the EM API clients (EmapiClient and
 // StateCapturesEmapiClient) call. It keeps what it is sent in memory and answers from that; each
 // upload is written to one file under DataPath (RecordingEvents/<reid>/<file name> and
 // StateCaptures/<device id>/<capture id>_<file name>). Configurations (XML and officers, by

@@ -17,8 +17,8 @@ using SqlServerSpecificationEvaluator = PELRAVEL.EL.EncryptedContentManagement.P
 namespace PELRAVEL.EL.EncryptedContentManagement.Tests.Persistence;
 
 /// <summary>
-/// A fresh database on the server ECM_TEST_POSTGRES names, migrated by the 023 migrations (what the
-/// 011 bundle applies) and dropped afterwards.
+/// A fresh database on the server ECM_TEST_POSTGRES names, migrated by the PostgreSQL migrations (what the
+/// PostgreSQL migrations bundle applies) and dropped afterwards.
 /// </summary>
 public sealed class PostgreSqlDatabase : IAsyncLifetime
 {
@@ -130,7 +130,7 @@ public class PostgreSqlPersistenceTests(PostgreSqlDatabase database) : IClassFix
         ElKeySpecification VersionThenDate() => (ElKeySpecification)new ElKeySpecification(ElKeyStatus.Active).WithAgencyId(agencyId)
             .WithOrderBy(k => k.KeyMetadata.Version, OrderByType.Desc).WithOrderBy(k => k.KeyMetadata.Date, OrderByType.Asc);
 
-        // The PostgreSQL repository, then the SQL Server (008) evaluator on the same table.
+        // The PostgreSQL repository, then the SQL Server evaluator on the same table.
         var keys = scope.ServiceProvider.GetRequiredService<EcmContext>().Set<ElKey>();
         Func<ISpecification<ElKey>, Task<IEnumerable<ElKey>>>[] queries =
             [data.ElKeys.GetAllAsync, async spec => await SqlServerSpecificationEvaluator.ApplySpecification(keys, spec).ToListAsync()];

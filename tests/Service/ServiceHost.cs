@@ -19,7 +19,7 @@ namespace PELRAVEL.EL.EncryptedContentManagement.Tests.Service;
 
 /// <summary>
 /// The service as Program and Startup join it, on a test server, against a fresh PostgreSQL
-/// database (ECM_TEST_POSTGRES) migrated by the 023 migrations and the EM API replacement
+/// database (ECM_TEST_POSTGRES) migrated by the PostgreSQL migrations and the EM API replacement
 /// (stubs/EmApi) in its own process. Devices call it as through the on-prem proxy.
 /// </summary>
 public sealed class ServiceHost : IAsyncLifetime
