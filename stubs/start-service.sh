@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts ECM for VMEX on this machine with what it needs from stubs/: a PostgreSQL cluster migrated
-# by the PostgreSQL migrations bundle, the EM API replacement (stubs/EmApi), and a local CA with a device certificate
-# and the EM API client certificate, all made at run time under $ECM_RUN (default /tmp/ecm-run).
+# by the PostgreSQL migrations bundle, the EM API replacement (stubs/EmApi), and a local CA with a
+# device certificate and the EM API client certificate, all made at run time under $ECM_RUN
+# (default /tmp/ecm-run).
 # The service listens on http://127.0.0.1:$ECM_PORT (default 5000); devices reach it as through the
 # on-prem proxy (see README). Stops the EM API replacement when the service stops.
 set -euo pipefail
